@@ -57,7 +57,7 @@ namespace princess_xna
             spr  = new sprite_t("fish/fish.spr", renderer_t.layer_t.monster_middle, true);
             spr.set_seq_ids(fish_seq_names);
             spr.set_helper_ids(fish_helper_names);
-            spr.set_seq_by_id((uint)fish_seq_t.normal);
+            spr.set_seq_by_id((int)fish_seq_t.normal);
             spr.set_sl_pos(pos);
 
             vel.X = 1.0f;
@@ -94,21 +94,21 @@ namespace princess_xna
 	        		    {
 				            if (spr.get_seq_id() == (uint)fish_seq_t.normal)
 					        {
-						        spr.set_seq_by_id((uint)fish_seq_t.disappear);
+						        spr.set_seq_by_id((int)fish_seq_t.disappear);
 				    	    }
 				            else
 					        {
-						        spr.set_seq_by_id((uint)fish_seq_t.appear);
+						        spr.set_seq_by_id((int)fish_seq_t.appear);
 					        }
     			        }
 	        	    }
 		            if (special_almost_escaped_flag && !light_almost_escaped_flag && spr.get_seq_id() == (uint)fish_seq_t.hidden)
 		            {
-			            spr.set_seq_by_id((uint)fish_seq_t.appear);
+			            spr.set_seq_by_id((int)fish_seq_t.appear);
 		            }
 		            if (light_almost_escaped_flag && spr.get_seq_id() == (uint)fish_seq_t.normal)
 		            {
-			            spr.set_seq_by_id((uint)fish_seq_t.disappear);
+			            spr.set_seq_by_id((int)fish_seq_t.disappear);
 		            }
 		        }
 		        else if (spr.get_seq_id() == (uint)fish_seq_t.appear || spr.get_seq_id() == (uint)fish_seq_t.disappear)
@@ -119,11 +119,11 @@ namespace princess_xna
 
 				        if (spr.get_seq_id() == (uint)fish_seq_t.appear)
 				        {
-						    spr.set_seq_by_id((uint)fish_seq_t.normal);
+						    spr.set_seq_by_id((int)fish_seq_t.normal);
 				        }
 				        else
 				        {
-					        spr.set_seq_by_id((uint)fish_seq_t.hidden);
+					        spr.set_seq_by_id((int)fish_seq_t.hidden);
 				        }
 			        }
 		        }
@@ -161,7 +161,7 @@ namespace princess_xna
 					else
 					{
 						spr.set_alpha(1.0f);
-						spr.set_seq_by_id((uint)fish_seq_t.escape);
+						spr.set_seq_by_id((int)fish_seq_t.escape);
 						spr.set_flip_h(false);
 						spr.set_layer(renderer_t.layer_t.monster_behind_bg);
 						escape_phase = 0;
@@ -228,12 +228,12 @@ namespace princess_xna
             {
                 if (is_alive())
                 {
-                    spr.set_seq_by_id((uint)fish_seq_t.disappear);
+                    spr.set_seq_by_id((int)fish_seq_t.disappear);
                     vel.X = math_hlp_t.limit_f(vel.X, -fish_x_vel, fish_x_vel);
                 }
                 else
                 {
-                    spr.set_seq_by_id((uint)fish_seq_t.normal);
+                    spr.set_seq_by_id((int)fish_seq_t.normal);
                     vel.X = 0.0f;
                 }
             }
@@ -258,12 +258,12 @@ namespace princess_xna
                 return false;
             }
 
-            bool    res = check_hit_sq(ppos, spr, (uint)fish_helper_t.hit_sq);
+            bool    res = check_hit_sq(ppos, spr, (int)fish_helper_t.hit_sq);
             if (res)
             {
                 do_hit();
                 fast_move_timer = fish_fast_swim_time;
-                spr.set_seq_by_id((uint)fish_seq_t.hit);
+                spr.set_seq_by_id((int)fish_seq_t.hit);
                 bool    flip = (ppos.X < pos.X);
                 spr.set_flip_h(flip);
                 vel.X = fish_hit_x_vel;
@@ -278,13 +278,13 @@ namespace princess_xna
 
         public override Vector2 get_ograb_pos(Vector2 ppos)
         {
-            return spr.get_sl_helper_pos((uint)fish_helper_t.grab_point);
+            return spr.get_sl_helper_pos((int)fish_helper_t.grab_point);
         }
 
         public override void start_fly_up()
         {
             fly_up = true;
-            spr.set_seq_by_id((uint)fish_seq_t.fly_up);
+            spr.set_seq_by_id((int)fish_seq_t.fly_up);
         }
     }
 }

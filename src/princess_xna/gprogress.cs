@@ -170,9 +170,9 @@ namespace princess_xna
 
             ko_cnt[(int)ko_type]++;
             duke_t.gi.get_trophies(
-                out trophy_got_it_dropped_it, 
-                out trophy_stone_cold_climbing, 
-                out trophy_oh_no_you_dont);
+                ref trophy_got_it_dropped_it, 
+                ref trophy_stone_cold_climbing, 
+                ref trophy_oh_no_you_dont);
 
             for (int ui = 0; ui < 8; ui++)
             {

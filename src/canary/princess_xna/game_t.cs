@@ -29,6 +29,16 @@ namespace princess_xna
 
 
         /// <summary>
+        /// Constants read as numbers
+        /// </summary>
+        public enum constant
+        {
+            fps = 60,
+            level_max = ( int )duke_t.combo_max
+            }
+
+
+        /// <summary>
         /// Singleton
         /// </summary>
         public static game_t gi;

@@ -8,16 +8,18 @@ namespace princess_xna {
 	using Microsoft.Xna.Framework.Graphics;
 	using Microsoft.Xna.Framework.Input;
 	using Microsoft.Xna.Framework.Media;
-	using Microsoft.Xna.Framework.Net;
 	using Microsoft.Xna.Framework.Storage;
 	using Microsoft.Xna.Framework.Content;
 	
-	using geometry;
-	using math;
 
 	public class tex_group_t {
 		[ContentSerializer]
 		public Dictionary<string, Texture2D> items;
+	}
+
+	public class snd_eff_group_t {
+		[ContentSerializer]
+		public Dictionary<string, SoundEffect> items;
 	}
 
 	public class filesys_t {
@@ -45,7 +47,7 @@ namespace princess_xna {
 		public filesys_t() { 
 			gi = this;
 			general_content = new ContentManager(game_t.gi.Services);
-			general_content.RootDirectory = "Content";
+			general_content.RootDirectory = "content";
 			cur_content = general_content;
 			deactivate_level_content = false;
 		}
@@ -54,7 +56,7 @@ namespace princess_xna {
 			if (cur_content == level_content) return;
 
 			level_content = new ContentManager(game_t.gi.Services);
-			level_content.RootDirectory = "Content";
+			level_content.RootDirectory = "content";
 			cur_content = level_content;
 		}
 

@@ -2,8 +2,6 @@ namespace princess_xna {
 	using Microsoft.Xna.Framework;
 	using Microsoft.Xna.Framework.Graphics;
 
-	using geometry;
-	using math;
 
 	public class octopus_t : monster_t {
 		private enum octopus_helper_t {

@@ -10,6 +10,8 @@ namespace princess_xna {
 
 		public const bool clear_origin = true;
 
+		public const float realtime_frame_delay = 1 / 60.0f;
+
 		#region sprite_data_t
 		public class frame_data_t {
 			public byte tex_idx;
@@ -167,11 +169,11 @@ namespace princess_xna {
 			filesys_t.gi.close(reader);
 		}
 
-		public sprite_t(string file_name, renderer_t.layer_t layer, bool iy_check)
+		public sprite_t(string file_name, renderer_t.layer_t layer, bool add_to_renderer = false)
 			: base(layer) {
 			load_texs(file_name);
 			data = sprite_data[file_name];
-			y_check = iy_check;
+			y_check = add_to_renderer;
 
 			seq_id = -1;
 			seq_idx = 0;

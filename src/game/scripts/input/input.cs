@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Global;
 using Microsoft.Xna.Framework.Input;
 
 namespace princess_xna
@@ -54,17 +53,17 @@ namespace princess_xna
 			states[(int)input_id_t.menu_right] = new state_t (Keys.Right, Buttons.DPadRight, Buttons.LeftThumbstickRight, auto_repeat_true);
 			states[(int)input_id_t.menu_up] = new state_t (Keys.Up,     Buttons.DPadUp,    Buttons.LeftThumbstickUp,    auto_repeat_true);
 			states[(int)input_id_t.menu_down] = new state_t (Keys.Down,   Buttons.DPadDown,  Buttons.LeftThumbstickDown,  auto_repeat_true);
-			states[(int)input_id_t.menu_ok] = new state_t (Keys.Z,      Buttons.LeftShoulder, 	   (Buttons)(-1),				auto_repeat_true);
-			states[(int)input_id_t.menu_cancel] = new state_t (Keys.X,      Buttons.RightShoulder, 	   (Buttons)(-1),				auto_repeat_true);
-			states[(int)input_id_t.menu_start] = new state_t (Keys.Space,  Buttons.A,                 (Buttons)(-1),				auto_repeat_false);
-			states[(int)input_id_t.menu_exit] = new state_t (Keys.Escape, Buttons.B,                 (Buttons)(-1),				auto_repeat_false);
-			states[(int)input_id_t.pause]     = new state_t (Keys.P,      Buttons.Start,             (Buttons)(-1),			    auto_repeat_false);
+			states[(int)input_id_t.menu_page_left] = new state_t (Keys.Z,      Buttons.LeftShoulder, 	   (Buttons)(-1),				auto_repeat_true);
+			states[(int)input_id_t.menu_page_right] = new state_t (Keys.X,      Buttons.RightShoulder, 	   (Buttons)(-1),				auto_repeat_true);
+			states[(int)input_id_t.menu_select] = new state_t (Keys.Space,  Buttons.A,                 (Buttons)(-1),				auto_repeat_false);
+			states[(int)input_id_t.menu_back] = new state_t (Keys.Escape, Buttons.B,                 (Buttons)(-1),				auto_repeat_false);
+			states[(int)input_id_t.level_pause]     = new state_t (Keys.P,      Buttons.Start,             (Buttons)(-1),			    auto_repeat_false);
 			
-			states[(int)input_id_t.scrapbook_next_page] = new state_t (Keys.Left, Buttons.DPadLeft,  Buttons.LeftThumbstickLeft,  auto_repeat_false);
-			states[(int)input_id_t.scrapbook_prev_page] = new state_t (Keys.Right, Buttons.DPadRight, Buttons.LeftThumbstickRight, auto_repeat_false);
-			states[(int)input_id_t.scrapbook_down_page] = new state_t (Keys.Down, Buttons.DPadDown, Buttons.LeftThumbstickDown, auto_repeat_false);
-			states[(int)input_id_t.scrapbook_up_page] = new state_t (Keys.Up, Buttons.DPadUp, Buttons.LeftThumbstickUp, auto_repeat_false);
-			states[(int)input_id_t.scrapbook_close]     = new state_t (Keys.Space, Buttons.A,             (Buttons)(-1),			    auto_repeat_false);
+			states[(int)input_id_t.duke_left] = new state_t (Keys.Left, Buttons.DPadLeft,  Buttons.LeftThumbstickLeft,  auto_repeat_false);
+			states[(int)input_id_t.duke_right] = new state_t (Keys.Right, Buttons.DPadRight, Buttons.LeftThumbstickRight, auto_repeat_false);
+			states[(int)input_id_t.duke_down] = new state_t (Keys.Down, Buttons.DPadDown, Buttons.LeftThumbstickDown, auto_repeat_false);
+			states[(int)input_id_t.duke_look_up] = new state_t (Keys.Up, Buttons.DPadUp, Buttons.LeftThumbstickUp, auto_repeat_false);
+			states[(int)input_id_t.duke_jump]     = new state_t (Keys.Space, Buttons.A,             (Buttons)(-1),			    auto_repeat_false);
 		}
 		
 		

@@ -523,7 +523,7 @@ namespace princess_xna
 				}
 			}
 
-			if (level_t.gi.get_play_state() == play_state_t.main)
+			if (level_t.gi.get_play_state() == play_state_t.playing)
 			{
 				if (monster_t.gi.escaped())
 				{
@@ -796,7 +796,7 @@ namespace princess_xna
 					vel.Y = fall_vel_max;
 					forced_falling = true;
 				}
-				else if ((coll.plat.flags & level_t.plat_flags_t.@fixed) == 0)
+				else if ((coll.plat.flags & (ushort)plat_flag_t.bottom) == 0)
 				{
 					coll.on_ground = false;
 					vel.Y = 0.0f;
@@ -886,7 +886,7 @@ namespace princess_xna
 
 				// Combo update...
 
-				if (((coll.plat.flags & level_t.plat_flags_t.@fixed) == 0)
+				if (((coll.plat.flags & (ushort)plat_flag_t.bottom) == 0)
 					&& (coll.plat != prev_score_plat))
 				{
 					score += combo_cnt + 1;
@@ -896,7 +896,7 @@ namespace princess_xna
 				int combo_update = 0;
 
 				// Combo update: decrease
-				if (((coll.plat.flags & level_t.plat_flags_t.@fixed) != 0) || coll.plat.touched)
+				if (((coll.plat.flags & (ushort)plat_flag_t.bottom) != 0) || coll.plat.touched)
 				{
 					combo_update = -1;
 				}
