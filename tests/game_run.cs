@@ -83,6 +83,7 @@ namespace princess_xna_tests
         /// </summary>
         public static void play(int world_idx, int level_idx)
         {
+            level_t.gi = null; // a level an earlier test left running
             game.set_world_level(world_idx, level_idx);
             game.set_next_state(game_state_t.level);
             until(() => level_t.gi != null);

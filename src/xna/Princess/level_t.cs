@@ -471,7 +471,7 @@ public class level_t {
                     continue;
 
                 // check ground along X axis
-                float x = prev_x + (new_y - plat.line_y) * xy_scale;
+                float x = new_x - (new_y - plat.line_y) * xy_scale;
                 if (x + coll.base_w_half >= plat.line_x0 &&
                     x - coll.base_w_half <= plat.line_x1) {
                     pos.Y = plat.line_y;

@@ -51,6 +51,7 @@ public class sound_t {
     // --------
 
     public void add_sfx_inst(SoundEffectInstance sfx_inst) {
+        sfx_inst.Volume = get_sfx_volume();
         sfx_insts.Add(sfx_inst);
     }
 
