@@ -73,9 +73,11 @@ namespace princess_xna_tests
         /// </summary>
         public static void to_main_menu()
         {
+            set(typeof(ms_main_t), "sel_item_idx", 0); // story, as on a first start
             until(() => screen() is ms_main_t && drawn("main/press_start") && !game.get_fade().is_fading());
             press(Keys.Space);
-            until(() => drawn("main/story_sel") && !game.get_fade().is_fading());
+            if (!until(() => drawn("main/story_sel") && !game.get_fade().is_fading()))
+                throw new TimeoutException("the main menu's items never showed");
         }
 
         /// <summary>

@@ -35,7 +35,7 @@ namespace princess_xna
 		{
 			set_bg_spr("story_map/bg.spr");
 			
-			if (select_last_unlocked)
+			if (select_last_unlocked || !gprogress_t.gi.is_world_unlocked(sel_world_idx))
 			{
 				select_last_unlocked = false;
 				sel_world_idx = gprogress_t.gi.get_highest_unlocked_world_idx();
