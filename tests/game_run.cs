@@ -94,31 +94,19 @@ namespace princess_xna_tests
         }
 
         /// <summary>
-        /// A private or static member of the game, read by reflection
+        /// A private or static member of the game, read or set by reflection
         /// </summary>
-        public static T get<T>(object obj, string name)
-        {
-            Type type = obj as Type ?? obj.GetType();
-            for (; type != null; type = type.BaseType)
-            {
-                FieldInfo f = type.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static);
-                if (f != null)
-                    return (T)f.GetValue(obj is Type ? null : obj);
-            }
-            throw new MissingFieldException(name);
-        }
+        public static T get<T>(object obj, string name) { return (T)field(obj, name).GetValue(obj is Type ? null : obj); }
 
-        public static void set(object obj, string name, object value)
+        public static void set(object obj, string name, object value) { field(obj, name).SetValue(obj is Type ? null : obj, value); }
+
+        static FieldInfo field(object obj, string name)
         {
-            Type type = obj as Type ?? obj.GetType();
-            for (; type != null; type = type.BaseType)
+            for (Type type = obj as Type ?? obj.GetType(); type != null; type = type.BaseType)
             {
                 FieldInfo f = type.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static);
                 if (f != null)
-                {
-                    f.SetValue(obj is Type ? null : obj, value);
-                    return;
-                }
+                    return f;
             }
             throw new MissingFieldException(name);
         }

@@ -49,12 +49,21 @@ namespace Microsoft.Xna.Framework.Audio
 
         void Advance(double seconds)
         {
-            if (State != SoundState.Playing) return;
-            double duration = sound.Duration.TotalSeconds;
+            if (State == SoundState.Playing && !Playback.Advance(ref position, sound.Duration, IsLooped, seconds)) Stop();
+        }
+    }
+
+    /// <summary>Time of a sound or a video: false once it reaches its end unlooped; looped, it wraps.</summary>
+    internal static class Playback
+    {
+        internal static bool Advance(ref double position, TimeSpan length, bool looped, double seconds)
+        {
+            double duration = length.TotalSeconds;
             position += seconds;
-            if (position < duration - 1e-6) return;
-            if (IsLooped) position = duration > 0 ? Math.Max(0, position - duration) % duration : 0;
-            else Stop();
+            if (position < duration - 1e-6) return true;
+            if (!looped) return false;
+            position = duration > 0 ? Math.Max(0, position - duration) % duration : 0;
+            return true;
         }
     }
 }

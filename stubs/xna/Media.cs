@@ -51,12 +51,7 @@ namespace Microsoft.Xna.Framework.Media
 
         void Advance(double seconds)
         {
-            if (State != MediaState.Playing) return;
-            double duration = Video.Duration.TotalSeconds;
-            position += seconds;
-            if (position < duration - 1e-6) return;
-            if (IsLooped) position = duration > 0 ? Math.Max(0, position - duration) % duration : 0;
-            else Stop();
+            if (State == MediaState.Playing && !Audio.Playback.Advance(ref position, Video.Duration, IsLooped, seconds)) Stop();
         }
     }
 }
