@@ -323,6 +323,7 @@ namespace princess_xna_tests
             begin();
             level_t lvl = level_t.gi;
             to_overlap();
+            for (int i = 0; i < 4; i++) jump(); // the camera climbs with Duke
             press(Keys.P);
             settle();
             press(Keys.Down);
@@ -340,6 +341,8 @@ namespace princess_xna_tests
             press(Keys.Space); // yes
             Assert.True(until(() => level_t.gi != lvl, 100));
             Assert.Equal(new Vector2(400, 0), pos);
+            Assert.Equal(-504f, camera_t.gi.get_pos().Y); // the new level's first frame, no sweep down
+            Assert.True(drawn("world_tower/ground"));
             Assert.False(get<bool>(sound_t.gi, "paused"));
             Assert.Equal(game_state_t.level, state());
 

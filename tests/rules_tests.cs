@@ -75,9 +75,6 @@ public class rules_tests
         cam.set_target_pos(43.75f, -6f);
         cam.update();
         Assert.Equal(new Vector2(43.75f, -6f), cam.get_pos());
-        cam.set_target_pos(0f, -5000f);
-        cam.reset();
-        Assert.Equal(new Vector2(0f, -5000f), cam.get_pos());
     }
 
     [Fact]

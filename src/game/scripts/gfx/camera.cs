@@ -38,6 +38,8 @@ namespace princess_xna
 		
 		public void			reset()
 		{
+			// the target of duke_t's camera rule, before his first update sets it
+			target_pos = new Vector2(duke_t.gi.get_pos().X, duke_t.gi.get_pos().Y * 2.0f - 504.0f);
 			pos = target_pos;
 		}
 		
