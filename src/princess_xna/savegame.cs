@@ -56,7 +56,7 @@ namespace princess_xna
                     string fname = Path.Combine(container.Path, "gamedata.sav");
                     if (File.Exists(fname) == false)
                         return;
-                    FileStream file = File.Open(fname, FileMode.Open, FileAccess.Read);
+                    using FileStream file = File.Open(fname, FileMode.Open, FileAccess.Read);
                     byte[] data_bytes = new byte[file.Length];
                     file.Read(data_bytes, 0, (int)file.Length);
                     file.Close();
@@ -103,7 +103,7 @@ namespace princess_xna
                     data.AddRange(BitConverter.GetBytes(check_hash_1));
 
                     string fname = Path.Combine(container.Path, "gamedata.sav");
-                    FileStream file = File.Open(fname, FileMode.Create, FileAccess.Write);
+                    using FileStream file = File.Open(fname, FileMode.Create, FileAccess.Write);
                     byte[] file_data = (byte[])data.ToArray(typeof(byte));
                     file.Write(file_data, 0, file_data.Length);
                     file.Close();

@@ -53,7 +53,7 @@ namespace Microsoft.Xna.Framework.Graphics
         }
     }
 
-    public class Texture2D
+    public class Texture2D : IDisposable
     {
         /// <summary>Asset name it was loaded under by a ContentManager (null for textures made with new).</summary>
         public string Name { get; set; }
@@ -61,6 +61,7 @@ namespace Microsoft.Xna.Framework.Graphics
         public Texture2D(GraphicsDevice device, int width, int height, int numberLevels, TextureUsage usage, SurfaceFormat format)
         { }
         public void SetData<T>(T[] data) where T : struct { }
+        public void Dispose() { }
     }
 
     public class SpriteFont { }

@@ -35,6 +35,7 @@ namespace princess_xna
 
         public override void dispose()
         {
+            tex.Dispose();
             base.dispose();
         }
 

@@ -84,6 +84,8 @@ public class hud_t {
     }
 
     public void dispose() {
+        if (tut_spr != null)
+            tut_spr.dispose();
         go_spr.dispose();
         progress_bar.dispose();
         duke_icon.dispose();

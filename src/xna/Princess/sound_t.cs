@@ -159,6 +159,12 @@ public class sound_t {
         if (music_loop_inst != null && music_loop_inst.State == SoundState.Playing)
             music_loop_inst.Stop();
 
+        if (music_intro_inst != null)
+            music_intro_inst.Dispose();
+
+        if (music_loop_inst != null)
+            music_loop_inst.Dispose();
+
         music_intro = null;
         music_intro_inst = null;
         music_loop = null;
