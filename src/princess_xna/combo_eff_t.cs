@@ -91,8 +91,8 @@ namespace princess_xna
 		{
 			foreach (flame_particle_t fp in flame_particles)
 				fp.dispose();
-			foreach (soot_particle_t fp in soot_particles)
-				fp.dispose();
+			foreach (soot_particle_t sp in soot_particles)
+				sp.dispose();
 			foreach (sprite_t spr in play_once_sprs)
 				spr.dispose();
 

@@ -94,7 +94,7 @@ namespace princess_xna
 
 
             int digit_pos = 100;
-            bool digit_keep_0 = true;
+            bool leading_0 = true;
 
             for( int i = 0; i < digit_num; i++ )
                 {
@@ -108,9 +108,9 @@ namespace princess_xna
             for( int i = 0; i < digit_num; i++ )
                 {
                 int digit = number / digit_pos;
-                if( digit != 0  ||  !digit_keep_0 )
+                if( digit != 0  ||  !leading_0 )
                     {
-                    digit_keep_0 = false;
+                    leading_0 = false;
                     flame[digit_cnt].set_seq_by_idx( i );
                     flame[digit_cnt].set_scale( tex_scale, tex_scale );
                     digits[size, digit_cnt].set_seq_by_idx( digit );

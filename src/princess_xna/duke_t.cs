@@ -260,7 +260,7 @@ namespace princess_xna
 		bool trophy_oh_no_you_dont;
 
 		int finish_time;
-		Vector2 ograb_bback_hold_pos;
+		Vector2 ograb_hold_pos;
 
 		// SFX...
 		sfx_t jump_sfx;
@@ -514,12 +514,12 @@ namespace princess_xna
 
 			for (int i = 0; i < (int)jump_effect_t.num; i++)
 			{
-				sprite_t spr = jump_sprs[i];
+				sprite_t jump_spr = jump_sprs[i];
 
-				spr.update();
-				if (spr.is_seq_finished())
+				jump_spr.update();
+				if (jump_spr.is_seq_finished())
 				{
-					spr.set_visible(false);
+					jump_spr.set_visible(false);
 				}
 			}
 
@@ -699,7 +699,7 @@ namespace princess_xna
 
 					if (!sticked_to_wall())
 					{
-						if (coll.on_ground || (falling_jump_timer <= x_air_slowdown))
+						if (coll.on_ground || (falling_jump_timer <= 0.15f))
 						{
 							vel.Y = -jump_vel;
 							jump_time = 0.0f;
@@ -765,7 +765,7 @@ namespace princess_xna
 				}
 			}
 
-			bool run_state_change = false;
+			bool running = false;
 
 			if (coll.on_ground)
 			{
@@ -775,11 +775,11 @@ namespace princess_xna
 
 				if (Math.Abs(vel.X) > 0.01f)
 				{
-					run_state_change = true;
+					running = true;
 				}
 			}
 
-			if (run_state_change)
+			if (running)
 			{
 				run_sfx.play();
 			}
@@ -935,7 +935,7 @@ namespace princess_xna
 				{
 					combo_plat_cnt++;
 					just_combo_up = false;
-					if (combo_plat_cnt >= wing_spread_bback_time)
+					if (combo_plat_cnt >= 10)
 					{
 						combo_plat_cnt = 0;
 						if (combo < combo_max)
@@ -1329,25 +1329,25 @@ namespace princess_xna
 			}
 			else if (finish_time < ograb_fly_time)
 			{
-				ograb_bback_hold_pos = monster_t.gi.get_ograb_pos(pos);
+				ograb_hold_pos = monster_t.gi.get_ograb_pos(pos);
 
 				if (finish_time == ograb_bback_time)
 				{
 					spr.set_seq_by_id((int)duke_seq_t.ograb_fly);
 					spr.set_flip_h(pos.X > monster_t.gi.get_pos().X);
 
-					Vector2 dues_pos = ograb_bback_hold_pos - pos;
-					float brad = (float)Math.Atan2(dues_pos.Y, dues_pos.X);
+					Vector2 dir = ograb_hold_pos - pos;
+					float rot = (float)Math.Atan2(dir.Y, dir.X);
 					if (spr.get_flip_h())
 					{
-						dues_pos.X = -dues_pos.X;
-						brad += (float)Math.PI;
+						dir.X = -dir.X;
+						rot += (float)Math.PI;
 					}
 
-					spr.set_rot(brad);
+					spr.set_rot(rot);
 				}
 
-				vel = ograb_bback_hold_pos - pos;
+				vel = ograb_hold_pos - pos;
 				float vel_len = vel.Length();
 
 				if (vel_len > ograb_forward_vel)

@@ -215,7 +215,7 @@ namespace princess_xna
             }
             else if (spr.get_seq_id() != (uint)fish_seq_t.fly_up)
             {
-                vel *= fish_fast_swim_time;
+                vel *= 0.9f;
                 pos += vel;
             }
             else

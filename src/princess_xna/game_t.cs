@@ -347,10 +347,10 @@ namespace princess_xna
                     }
                 loading_tip_idx = idx;
 
-                string tex_name = string.Format
+                string spr_name = string.Format
                     ( "loading_tips/tip_{0:00}.spr", loading_tip_idx );
 
-                loading_tip_spr = new sprite_t( tex_name, renderer_t.layer_t.loading, false );
+                loading_tip_spr = new sprite_t( spr_name, renderer_t.layer_t.loading, false );
                 loading_tip_spr.set_sl_pos( 240, 240 );
 
 

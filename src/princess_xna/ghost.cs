@@ -54,8 +54,8 @@ namespace princess_xna
 		
 		const float ghost_alpha_wait_min = 3.0f;
 		const float ghost_alpha_wait_max = 5.0f;
-		const float ghost_alpha_min = 2.0f;
-		const float ghost_alpha_max = 4.0f;
+		const float ghost_alpha_time_min = 2.0f;
+		const float ghost_alpha_time_max = 4.0f;
 		const float ghost_alpha_fade_time = 1.0f;
 		const float ghost_alpha_lowest = 0.25f;
 		
@@ -89,19 +89,19 @@ namespace princess_xna
 			
 			if (is_alive())
 			{
-				bool fade = pos.Y < -level_t.gi.get_height () + 1200;
+				bool no_fade = pos.Y < -level_t.gi.get_height () + 1200;
 				bool show = pos.Y < -level_t.gi.get_height () + 1000;
 				
 				alpha_fade = math_hlp_t.limit_f (alpha_fade + alpha_fade_step, ghost_alpha_lowest, 1.0f);
 				
-				if (!fade)
+				if (!no_fade)
 				{
 					if (alpha_wait_time > 0.0f)
 					{
 						alpha_wait_time -= 0.016666668f;
 						if (alpha_wait_time <= 0.0f)
 						{
-							alpha_time = math_hlp_t.rand_range_f (ghost_alpha_min, ghost_alpha_max);
+							alpha_time = math_hlp_t.rand_range_f (ghost_alpha_time_min, ghost_alpha_time_max);
 							alpha_fade_step = -0.016666668f;
 						}
 					}

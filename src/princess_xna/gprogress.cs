@@ -174,9 +174,9 @@ namespace princess_xna
                 ref trophy_stone_cold_climbing, 
                 ref trophy_oh_no_you_dont);
 
-            for (int ui = 0; ui < 8; ui++)
+            for (int si = 0; si < 8; si++)
             {
-                if (scrap_unlocked[ui] != get_scrap_unlocked(ui))
+                if (scrap_unlocked[si] != get_scrap_unlocked(si))
                 {
                     last_level_new_scrap = true;
                     new_scrap = true;
@@ -184,9 +184,9 @@ namespace princess_xna
                 }
             }
             
-            for (int vi = 0; vi < 12; vi++)
+            for (int ti = 0; ti < 12; ti++)
             {
-                if (trophy_unlocked[vi] != get_trophy_unlocked(vi))
+                if (trophy_unlocked[ti] != get_trophy_unlocked(ti))
                 {
                     last_level_new_trophy = true;
                     new_trophy = true;
@@ -205,8 +205,8 @@ namespace princess_xna
                 return false;
             if (world_idx < 5)
                 return get_medal(world_idx - 1, 0) != medal_id_t.locked;
-            for (int ki = 0; ki < 5; ki++)
-                if (get_medal(ki, 0) != medal_id_t.gold)
+            for (int wi = 0; wi < 5; wi++)
+                if (get_medal(wi, 0) != medal_id_t.gold)
                     return false;
             return true;
         }
@@ -252,24 +252,24 @@ namespace princess_xna
                 return trophy_oh_no_you_dont;
             else if (trophy_idx == 8)
             {
-                for (int mwi = 0; mwi < 6; mwi++)
-                    for (int mli = 1; mli < 4; mli++)
-                        if (scores[mwi, mli] == 0)
+                for (int wi = 0; wi < 6; wi++)
+                    for (int li = 1; li < 4; li++)
+                        if (scores[wi, li] == 0)
                             return false;
                 return true;
             }
             else if (trophy_idx == 9)
             {
-                for (int mwi = 0; mwi < 6; mwi++)
-                    for (int mli = 1; mli < 4; mli++)
-                        if (get_medal(mwi, mli) != medal_id_t.gold)
+                for (int wi = 0; wi < 6; wi++)
+                    for (int li = 1; li < 4; li++)
+                        if (get_medal(wi, li) != medal_id_t.gold)
                             return false;
                 return true;
             }
             else if (trophy_idx == 10)
             {
-                for (int mwi = 0; mwi < 6; mwi++)
-                    if (get_medal(mwi, 0) != medal_id_t.gold)
+                for (int wi = 0; wi < 6; wi++)
+                    if (get_medal(wi, 0) != medal_id_t.gold)
                         return false;
                 return true;
             }
@@ -293,8 +293,8 @@ namespace princess_xna
                 return scores[4, 0] > 0;
             else if (scrap_idx == 7)
             {
-                for (int si = 0; si < 6; si++)
-                    if (get_medal(si, 0) != medal_id_t.gold)
+                for (int wi = 0; wi < 6; wi++)
+                    if (get_medal(wi, 0) != medal_id_t.gold)
                         return false;
                 return true;
             }

@@ -54,21 +54,21 @@ public class hud_t {
         }
         tut_displayed = (tut_spr != null);
 
-        go_spr = new sprite_t("hud/go.spr", renderer_t.layer_t.hud_bg, add_to_renderer: false);
+        go_spr = new sprite_t("hud/go.spr", renderer_t.layer_t.hud_bg, iy_check: false);
         go_alpha = 1.0f;
         go_y = 136f;
         go_y_vel = 0.0f;
         
         go_spr.set_sl_pos(240f, go_y);
 
-        progress_bar = new sprite_t("hud/progress_bar.spr", renderer_t.layer_t.hud_bg, add_to_renderer: false);
+        progress_bar = new sprite_t("hud/progress_bar.spr", renderer_t.layer_t.hud_bg, iy_check: false);
         progress_bar.set_helper_ids(bar_helper_names);
-        monster_icon = new sprite_t("hud/monster_icon.spr", renderer_t.layer_t.hud_middle, add_to_renderer: false);
+        monster_icon = new sprite_t("hud/monster_icon.spr", renderer_t.layer_t.hud_middle, iy_check: false);
 
         world_desc_t world_desc = game_t.gi.get_cur_world_desc();
         monster_icon.set_seq_by_idx((int)world_desc.monster_id);
 
-        duke_icon = new sprite_t("hud/duke_icon.spr", renderer_t.layer_t.hud_top, add_to_renderer: false);
+        duke_icon = new sprite_t("hud/duke_icon.spr", renderer_t.layer_t.hud_top, iy_check: false);
         bar_height = progress_bar.get_helper_rel_pos((int)bar_helper_t.top).Y;
         progress_bar.set_pos(bar_x, bar_y);
         set_progress_icons();
@@ -77,7 +77,7 @@ public class hud_t {
         score_spr.set_pos(1052, 86);
 
         for (int m = 0; m < 3; m++) {
-            monster_lives[m] = new sprite_t("hud/monster_icon.spr", renderer_t.layer_t.hud_middle, add_to_renderer: false);
+            monster_lives[m] = new sprite_t("hud/monster_icon.spr", renderer_t.layer_t.hud_middle, iy_check: false);
             monster_lives[m].set_seq_by_idx((int)world_desc.monster_id);
             monster_lives[m].set_pos(bar_x + m * 51, 108);
         }

@@ -307,7 +307,7 @@ public class level_t {
             renderer_t.layer_t layer = (renderer_t.layer_t)renderer_t.layer_level_bg[data_spr.layer];
 
             bg_sprs[spr_idx] = new sprite_t(data_spr.name, layer,
-                add_to_renderer: true);
+                iy_check: true);
             bg_sprs[spr_idx].set_sl_pos(data_spr.pos);
         }
 
@@ -368,7 +368,7 @@ public class level_t {
 
             wf_anims[wf_anim_idx] = new sprite_t(wf_anim_name, 
                 renderer_t.layer_t.waterfall_anim,
-                add_to_renderer: true);
+                iy_check: true);
             wf_anims[wf_anim_idx].set_seq_random_frame_idx();
 
             set_wf_anim_pos(wf_anims[wf_anim_idx]);

@@ -50,7 +50,7 @@ public class menu_screen_t {
     protected void set_bg_spr(string bg_name) {
         if (bg_spr != null)
             bg_spr.dispose();
-        bg_spr = new sprite_t(bg_name, renderer_t.layer_t.ui_bg, add_to_renderer: false);
+        bg_spr = new sprite_t(bg_name, renderer_t.layer_t.ui_bg, iy_check: false);
     }
 
     protected void start_wait_timer() {

@@ -21,7 +21,7 @@ namespace princess_xna
 
             fade_t  fade = game_t.gi.get_fade();
 
-            bool    go_to_summary = false;
+            bool    go_to_main = false;
             if (fade.is_fading_in())
             {
                 if (fade.is_faded_in())
@@ -39,10 +39,10 @@ namespace princess_xna
             }
             else if (fade.is_faded_out())
             {
-                go_to_summary = true;
+                go_to_main = true;
             }
 
-            if (go_to_summary)
+            if (go_to_main)
             {
                 menu_t.gi.set_next_screen(menu_t.screen_id_t.main);
             }

@@ -186,14 +186,14 @@ namespace princess_xna
 
 
             // Construct menu items
-            items[(int)item_id_t.resume]            = new item_t( "pause/resume_sel.spr", "pause/resume_unsel.spr", true, group_id_t.main, ( int )item_id_t.resume, 0.0f, 0.0f );
-            items[(int)item_id_t.retry]             = new item_t( "pause/retry_sel.spr", "pause/retry_unsel.spr", true, group_id_t.main, ( int )item_id_t.retry, 0.0f, 1.0f );
+            items[(int)item_id_t.resume]            = new item_t( "pause/resume_sel.spr", "pause/resume_unsel.spr", true, group_id_t.main, ( int )main_row_id_t.resume, 0.0f, 0.0f );
+            items[(int)item_id_t.retry]             = new item_t( "pause/retry_sel.spr", "pause/retry_unsel.spr", true, group_id_t.main, ( int )main_row_id_t.retry, 0.0f, 1.0f );
 
-            items[(int)item_id_t.sfx_vol]           = new item_t( "pause/sfx_sel.spr", "pause/sfx_unsel.spr", true, group_id_t.main, ( int )item_id_t.sfx_vol, -21.0f, 2.0f );
-            items[(int)item_id_t.sfx_vol_off]       = new item_t( "pause/off_sel.spr", "pause/off_unsel.spr", false, group_id_t.main, ( int )item_id_t.sfx_vol, 47.0f, 2.0f );
-            items[(int)item_id_t.sfx_vol_low]       = new item_t( "pause/low_sel.spr", "pause/low_unsel.spr", false, group_id_t.main, ( int )item_id_t.sfx_vol, 47.0f, 2.0f );
-            items[(int)item_id_t.sfx_vol_med]       = new item_t( "pause/med_sel.spr", "pause/med_unsel.spr", false, group_id_t.main, ( int )item_id_t.sfx_vol, 47.0f, 2.0f );
-            items[(int)item_id_t.sfx_vol_high]      = new item_t( "pause/high_sel.spr", "pause/high_unsel.spr", false, group_id_t.main, ( int )item_id_t.sfx_vol, 47.0f, 2.0f );
+            items[(int)item_id_t.sfx_vol]           = new item_t( "pause/sfx_sel.spr", "pause/sfx_unsel.spr", true, group_id_t.main, ( int )main_row_id_t.sfx_vol, -21.0f, 2.0f );
+            items[(int)item_id_t.sfx_vol_off]       = new item_t( "pause/off_sel.spr", "pause/off_unsel.spr", false, group_id_t.main, ( int )main_row_id_t.sfx_vol, 47.0f, 2.0f );
+            items[(int)item_id_t.sfx_vol_low]       = new item_t( "pause/low_sel.spr", "pause/low_unsel.spr", false, group_id_t.main, ( int )main_row_id_t.sfx_vol, 47.0f, 2.0f );
+            items[(int)item_id_t.sfx_vol_med]       = new item_t( "pause/med_sel.spr", "pause/med_unsel.spr", false, group_id_t.main, ( int )main_row_id_t.sfx_vol, 47.0f, 2.0f );
+            items[(int)item_id_t.sfx_vol_high]      = new item_t( "pause/high_sel.spr", "pause/high_unsel.spr", false, group_id_t.main, ( int )main_row_id_t.sfx_vol, 47.0f, 2.0f );
 
             items[(int)item_id_t.music_vol]         = new item_t( "pause/music_sel.spr", "pause/music_unsel.spr", true, group_id_t.main, ( int )main_row_id_t.music_vol, -21.0f, 3.0f );
             items[(int)item_id_t.music_vol_off]     = new item_t( "pause/off_sel.spr", "pause/off_unsel.spr", false, group_id_t.main, ( int )main_row_id_t.music_vol, 46.0f, 3.0f );

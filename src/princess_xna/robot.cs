@@ -123,8 +123,8 @@ namespace princess_xna
         {
             if (fast_move_timer > 0.0f)
                 return false;
-            bool r = check_hit_sq(ppos, head_spr, (int)robot_head_helper_t.hit_sq);
-            if (r)
+            bool hit = check_hit_sq(ppos, head_spr, (int)robot_head_helper_t.hit_sq);
+            if (hit)
             {
                 do_hit();
 
@@ -133,7 +133,7 @@ namespace princess_xna
                 bool h_flip = (ppos.X < pos.X);
                 head_spr.set_flip_h(h_flip);
             }
-            return r;
+            return hit;
         }
 
         public override Vector2 get_ograb_pos(Vector2 ppos)

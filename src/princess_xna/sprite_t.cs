@@ -169,11 +169,11 @@ namespace princess_xna {
 			filesys_t.gi.close(reader);
 		}
 
-		public sprite_t(string file_name, renderer_t.layer_t layer, bool add_to_renderer = false)
+		public sprite_t(string file_name, renderer_t.layer_t layer, bool iy_check = false)
 			: base(layer) {
 			load_texs(file_name);
 			data = sprite_data[file_name];
-			y_check = add_to_renderer;
+			y_check = iy_check;
 
 			seq_id = -1;
 			seq_idx = 0;
@@ -425,20 +425,20 @@ namespace princess_xna {
 			subrect.Width = data.frame_width;
 			subrect.Height = data.frame_height;
 
-			Color colo;
-			colo = new Color();
+			Color col;
+			col = new Color();
 			if (effect == effect_t.none) {
-				colo = color;
+				col = color;
 			} else {
-				colo = effect_color;
-				colo.A = (byte)0;
+				col = effect_color;
+				col.A = (byte)0;
 			}
 
 			renderer_t.gi.sprite_batch.Draw(
 				tex,
 				pos,
 				subrect,
-				colo,
+				col,
 				rot,
 				loc,
 				scale,

@@ -117,14 +117,14 @@ namespace princess_xna
                                             sprite_number_t.disp_t.normal, renderer_t.layer_t.ui_middle);
             float   score_x = 374.0f;
             float   big_step = sprite_number_t.bd_x_steps[0];
-            float   small_step = sprite_number_t.bd_x_steps[11];
+            float   comma_step = sprite_number_t.bd_x_steps[11];
             if (game_t.gi.get_score() < 100)
             {
-                score_x -= 4.0f * big_step + small_step;
+                score_x -= 4.0f * big_step + comma_step;
             }
             else if (game_t.gi.get_score() < 1000)
             {
-                score_x -= 3.0f * big_step + small_step;
+                score_x -= 3.0f * big_step + comma_step;
             }
             else if (game_t.gi.get_score() < 10000)
             {
