@@ -144,8 +144,8 @@ namespace princess_xna
 			play_once_sprs[(int)combo_spr_t.floor].set_seq_by_idx(0);
 			play_once_sprs[(int)combo_spr_t.floor].set_scale(dark_flame_params[level].floor_spr_scale, dark_flame_params[level].floor_spr_scale);
 			play_once_sprs[(int)combo_spr_t.floor].set_sl_pos(ppos);
-			spiral_spr_0.set_visible(level >= (int)game_t.constant.level_max - 1);
-			spiral_spr_1.set_visible(level >= (int)game_t.constant.level_max - 1);
+			spiral_spr_0.set_visible(level >= (int)duke_t.combo_max - 1);
+			spiral_spr_1.set_visible(level >= (int)duke_t.combo_max - 1);
 
 			if (level == 4)
 			{
@@ -314,8 +314,7 @@ namespace princess_xna
 				if (active == false)
 					return;
 
-				float ts = 1f / (float)game_t.constant.fps;
-				t += ts;
+				t += game_t.frame_dt;
 				float alpha = 1f - t * dfparams.alpha_fade_speed;
 				if (alpha <= 0f)
 				{
@@ -378,10 +377,10 @@ namespace princess_xna
 			public void start(int xi, int yi, int yn, Vector2 ppos)
 			{
 				float tsp = (float)yi / (float)yn;
-				float px = math_hlp_t.rand_range_f(0f, soot_x_offs_max) * tsp;
+				float px = math_hlp_t.rand_range_f(soot_x_offs_min, soot_x_offs_max) * tsp;
 				float py = math_hlp_t.rand_range_f(0f, soot_y_offs_max);
-				vel.X = math_hlp_t.rand_range_f(0, 4f);
-				vel.Y = -math_hlp_t.rand_range_f(1f, 4f);
+				vel.X = math_hlp_t.rand_range_f(soot_x_vel_min, soot_x_vel_max);
+				vel.Y = -math_hlp_t.rand_range_f(soot_y_vel_min, soot_y_vel_max);
 
 				if (xi == 0)
 				{
@@ -390,7 +389,7 @@ namespace princess_xna
 				}
 
 				pos.X = ppos.X + px;
-				pos.Y = ppos.Y - soot_y_up_start - (float)yi * .5f + py;
+				pos.Y = ppos.Y - soot_y_up_start - yi * soot_y_up_step + py;
 
 				alpha = soot_alpha_start;
 				alpha_step = soot_alpha_up_step;

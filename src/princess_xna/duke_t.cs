@@ -393,9 +393,8 @@ namespace princess_xna
 
 			var c1 = new Microsoft.Xna.Framework.Graphics.Color(255, 0, 0, 255);
 			var c2 = new Microsoft.Xna.Framework.Graphics.Color(255, 0, 0, 0);
-			int w = 1280;
 			int h = 200;
-			warning_rect = new color_rect_t(8, h, c1, c1, c2, c2, 0, 0, w, h,
+			warning_rect = new color_rect_t(8, h, c1, c1, c2, c2, 0, 0, game_t.scr_width, h,
 				renderer_t.layer_t.warning);
 			warning_rect.set_alpha(0.0f);
 			warning_alpha = 0.0f;
@@ -685,10 +684,10 @@ namespace princess_xna
 			}
 			else
 			{
-				falling_jump_timer += 1.0f / 60.0f;
+				falling_jump_timer += game_t.frame_dt;
 			}
 
-			jump_time += 1.0f / 60.0f;
+			jump_time += game_t.frame_dt;
 
 			if (input_jump)
 			{
@@ -823,7 +822,7 @@ namespace princess_xna
 
 			if (sticked_to_wall())
 			{
-				sticked_to_wall_timer -= 1.0f / 60.0f;
+				sticked_to_wall_timer -= game_t.frame_dt;
 				if (sticked_to_wall_timer <= 0.0f)
 				{
 					vel.X = x_vel_max / 2.0f;
@@ -1167,7 +1166,7 @@ namespace princess_xna
 
 			if (combo == combo_max)
 			{
-				random_laugh_timer -= 1.0f / 60.0f;
+				random_laugh_timer -= game_t.frame_dt;
 				if (random_laugh_timer <= 0.0f)
 				{
 					reset_random_laugh_timer();
@@ -1222,7 +1221,7 @@ namespace princess_xna
 			}
 			else
 			{
-				air_turn_delay -= 1.0f / 60.0f;
+				air_turn_delay -= game_t.frame_dt;
 				if (air_turn_delay <= 0.0f)
 				{
 					spr.set_flip_h(!spr.get_flip_h());

@@ -12,8 +12,8 @@ namespace princess_xna
         public exc_game_t(System.Exception i_exception)
         {
             GraphicsDeviceManager   graphics = new GraphicsDeviceManager(this);
-            graphics.PreferredBackBufferWidth = 1280;
-            graphics.PreferredBackBufferHeight = 720;
+            graphics.PreferredBackBufferWidth = game_t.scr_width;
+            graphics.PreferredBackBufferHeight = game_t.scr_height;
 
             exception = i_exception;
 

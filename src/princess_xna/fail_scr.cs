@@ -100,9 +100,9 @@ namespace princess_xna
             foreach (item_t item in items)
             {
                 if (item.row == cur_row)
-                    item.sel_time = (float)Math.Min(item.sel_time + 10.0f / 60.0f, 1.0f);
+                    item.sel_time = Math.Min(item.sel_time + menu_screen_t.ms_sel_fade_step, 1.0f);
                 else
-                    item.sel_time = (float)Math.Max(item.sel_time - 10.0f / 60.0f, 0.0f);
+                    item.sel_time = Math.Max(item.sel_time - menu_screen_t.ms_sel_fade_step, 0.0f);
                 item.sel_spr.set_alpha(item.sel_time);
                 item.unsel_spr.set_alpha(1.0f - item.sel_time);
             }

@@ -89,7 +89,7 @@ namespace princess_xna
 		        {
                     if (!special_almost_escaped_flag)
 			        {
-                        normal_hidden_time -= 1.0f / 60.0f;
+                        normal_hidden_time -= game_t.frame_dt;
         		        if (normal_hidden_time <= 0.0f)
 	        		    {
 				            if (spr.get_seq_id() == (uint)fish_seq_t.normal)
@@ -142,7 +142,7 @@ namespace princess_xna
 
     		    if (fast_move_timer > 0.0f && !light_almost_escaped_flag)
 	        	{
-			        fast_move_timer -= 1.0f / 60.0f;
+			        fast_move_timer -= game_t.frame_dt;
 			        vel.Y = math_hlp_t.converge(vel.Y, fish_fast_swim_y_vel, fish_y_acc);
         		}
 		        else

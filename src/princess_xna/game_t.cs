@@ -29,16 +29,6 @@ namespace princess_xna
 
 
         /// <summary>
-        /// Constants read as numbers
-        /// </summary>
-        public enum constant
-        {
-            fps = 60,
-            level_max = ( int )duke_t.combo_max
-            }
-
-
-        /// <summary>
         /// Singleton
         /// </summary>
         public static game_t gi;
@@ -287,7 +277,7 @@ namespace princess_xna
                 if( new_york_autostart )
                     {
                     new_york_autostart = false;
-                    set_world_level( 5, 0 );
+                    set_world_level( (int)world_id_t.new_york, 0 );
                     movie_t.gi.set_place( movie_t.place_t.intro );
 			        next_state = state = game_state_t.movie; 
                     }
@@ -342,7 +332,7 @@ namespace princess_xna
                     idx = math_hlp_t.rand_range_i( 1, loading_tip_num + 1);
                     if( idx != loading_tip_idx )
                         if( idx != loading_tip_num  ||  get_level_idx() == 0 ) // that tip is reserved for the only (tutorial) level
-                            if( idx != 19  ||  !gprogress_t.gi.is_world_unlocked( 5 ) ) // that tip is shown only while world 5 is locked
+                            if( idx != 19  ||  !gprogress_t.gi.is_world_unlocked( (int)world_id_t.new_york ) ) // that tip is shown only while world 5 is locked
                                 break;
                     }
                 loading_tip_idx = idx;

@@ -98,11 +98,11 @@ namespace princess_xna
 				{
 					if (alpha_wait_time > 0.0f)
 					{
-						alpha_wait_time -= 0.016666668f;
+						alpha_wait_time -= game_t.frame_dt;
 						if (alpha_wait_time <= 0.0f)
 						{
 							alpha_time = math_hlp_t.rand_range_f (ghost_alpha_time_min, ghost_alpha_time_max);
-							alpha_fade_step = -0.016666668f;
+							alpha_fade_step = -game_t.frame_dt / ghost_alpha_fade_time;
 						}
 					}
 				}
@@ -110,11 +110,11 @@ namespace princess_xna
 				if (show || alpha_wait_time <= 0.0f)
 				{
 					// fade in
-					alpha_time -= 0.016666668f;
+					alpha_time -= game_t.frame_dt;
 					if (alpha_time <= 0.0f)
 					{
 						alpha_wait_time = math_hlp_t.rand_range_f (ghost_alpha_wait_min, ghost_alpha_wait_max);
-						alpha_fade_step = 0.016666668f;
+						alpha_fade_step = game_t.frame_dt / ghost_alpha_fade_time;
 					}
 				}
 				
@@ -136,7 +136,7 @@ namespace princess_xna
 				float target_vel_y;
 				if (fast_move_timer > 0.0f)
 				{
-					fast_move_timer -= 0.016666668f;
+					fast_move_timer -= game_t.frame_dt;
 					target_vel_y = ghost_fast_y_vel;
 				}
 				else

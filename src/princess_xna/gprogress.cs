@@ -15,8 +15,8 @@ namespace princess_xna
     {
         public static gprogress_t gi;
 
-        private int[,] scores = new int[6, 4];
-        private int[] ko_cnt = new int[3];
+        private int[,] scores = new int[(int)world_id_t.num, (int)world_level_t.num];
+        private int[] ko_cnt = new int[(int)ko_type_t.num];
         private int middle_combo_cnt;
         private int highest_combo_cnt;
         private bool new_story;
@@ -47,8 +47,8 @@ namespace princess_xna
 
         public void reset()
         {
-            for (int wi = 0; wi < 6; wi++) for (int li = 0; li < 4; li++) scores[wi, li] = 0;
-            for (int ki = 0; ki < 3; ki++) ko_cnt[ki] = 0;
+            for (int wi = 0; wi < (int)world_id_t.num; wi++) for (int li = 0; li < (int)world_level_t.num; li++) scores[wi, li] = 0;
+            for (int ki = 0; ki < (int)ko_type_t.num; ki++) ko_cnt[ki] = 0;
             middle_combo_cnt = 0;
             highest_combo_cnt = 0;
             new_story = true;
@@ -124,16 +124,16 @@ namespace princess_xna
         {
             int highest_unlocked_world_idx = get_highest_unlocked_world_idx();
 
-            bool[] scrap_unlocked = new bool[8];
-            for (int si = 0; si < 8; si++) scrap_unlocked[si] = get_scrap_unlocked(si);
+            bool[] scrap_unlocked = new bool[ms_scrapbook_t.scrap_num];
+            for (int si = 0; si < ms_scrapbook_t.scrap_num; si++) scrap_unlocked[si] = get_scrap_unlocked(si);
             
-            bool[] trophy_unlocked = new bool[12];
-            for (int ti = 0; ti < 12; ti++) trophy_unlocked[ti] = get_trophy_unlocked(ti);
+            bool[] trophy_unlocked = new bool[ms_trophy_room_t.trophy_num];
+            for (int ti = 0; ti < ms_trophy_room_t.trophy_num; ti++) trophy_unlocked[ti] = get_trophy_unlocked(ti);
 
-            bool was_new_york_unlocked = is_world_unlocked(5);
+            bool was_new_york_unlocked = is_world_unlocked((int)world_id_t.new_york);
 
             int unlocked_score_attack_cnt = 0;
-            for (int pwi = 0; pwi < 6; pwi++) for (int pli = 1; pli < 4; pli++) if (get_score_attack_medal(pwi, pli) != medal_id_t.locked) unlocked_score_attack_cnt++;
+            for (int pwi = 0; pwi < (int)world_id_t.num; pwi++) for (int pli = 1; pli < (int)world_level_t.num; pli++) if (get_score_attack_medal(pwi, pli) != medal_id_t.locked) unlocked_score_attack_cnt++;
 
             int cur_wi = (int)game_t.gi.get_world_id();
             int cur_li = game_t.gi.get_level_idx();
@@ -141,7 +141,7 @@ namespace princess_xna
             int cur_combo_cnt = duke_t.gi.get_highest_combo_cnt();
             ko_type_t ko_type = duke_t.gi.get_ko_type();
 
-            temple_first_finished = cur_wi == 4 && cur_li == 0 && scores[cur_wi, cur_li] == 0;
+            temple_first_finished = cur_wi == (int)world_id_t.temple && cur_li == 0 && scores[cur_wi, cur_li] == 0;
 
             if (cur_score > scores[cur_wi, cur_li])
             {
@@ -157,7 +157,7 @@ namespace princess_xna
             if (cur_li == 0)
             {
                 int unlocked_score_attack_cnt_now = 0;
-                for (int nwi = 0; nwi < 6; nwi++) for (int nli = 1; nli < 4; nli++) if (get_score_attack_medal(nwi, nli) != medal_id_t.locked) unlocked_score_attack_cnt_now++;
+                for (int nwi = 0; nwi < (int)world_id_t.num; nwi++) for (int nli = 1; nli < (int)world_level_t.num; nli++) if (get_score_attack_medal(nwi, nli) != medal_id_t.locked) unlocked_score_attack_cnt_now++;
                 new_score_attack_unlocked |= unlocked_score_attack_cnt_now > unlocked_score_attack_cnt;
             }
 
@@ -174,7 +174,7 @@ namespace princess_xna
                 ref trophy_stone_cold_climbing, 
                 ref trophy_oh_no_you_dont);
 
-            for (int si = 0; si < 8; si++)
+            for (int si = 0; si < ms_scrapbook_t.scrap_num; si++)
             {
                 if (scrap_unlocked[si] != get_scrap_unlocked(si))
                 {
@@ -184,7 +184,7 @@ namespace princess_xna
                 }
             }
             
-            for (int ti = 0; ti < 12; ti++)
+            for (int ti = 0; ti < ms_trophy_room_t.trophy_num; ti++)
             {
                 if (trophy_unlocked[ti] != get_trophy_unlocked(ti))
                 {
@@ -194,7 +194,7 @@ namespace princess_xna
                 }
             }
 
-            new_york_just_unlocked = !was_new_york_unlocked && is_world_unlocked(5);
+            new_york_just_unlocked = !was_new_york_unlocked && is_world_unlocked((int)world_id_t.new_york);
         }
 
         public bool is_world_unlocked(int world_idx)
@@ -203,9 +203,9 @@ namespace princess_xna
                 return true;
             if (Guide.IsTrialMode && world_idx > 1)
                 return false;
-            if (world_idx < 5)
+            if (world_idx < (int)world_id_t.new_york)
                 return get_medal(world_idx - 1, 0) != medal_id_t.locked;
-            for (int wi = 0; wi < 5; wi++)
+            for (int wi = 0; wi < (int)world_id_t.new_york; wi++)
                 if (get_medal(wi, 0) != medal_id_t.gold)
                     return false;
             return true;
@@ -213,16 +213,16 @@ namespace princess_xna
 
         public int get_highest_unlocked_world_idx()
         {
-            for (int wi = 1; wi < 6; wi++)
+            for (int wi = 1; wi < (int)world_id_t.num; wi++)
                 if (!is_world_unlocked(wi))
                     return wi - 1;
-            return 5;
+            return (int)world_id_t.num - 1;
         }
 
         public int get_trophy_unlocked_num()
         {
             int cnt = 0;
-            for (int ti = 0; ti < 12; ti++)
+            for (int ti = 0; ti < ms_trophy_room_t.trophy_num; ti++)
             {
                 if (get_trophy_unlocked(ti))
                     cnt++;
@@ -252,30 +252,30 @@ namespace princess_xna
                 return trophy_oh_no_you_dont;
             else if (trophy_idx == 8)
             {
-                for (int wi = 0; wi < 6; wi++)
-                    for (int li = 1; li < 4; li++)
+                for (int wi = 0; wi < (int)world_id_t.num; wi++)
+                    for (int li = 1; li < (int)world_level_t.num; li++)
                         if (scores[wi, li] == 0)
                             return false;
                 return true;
             }
             else if (trophy_idx == 9)
             {
-                for (int wi = 0; wi < 6; wi++)
-                    for (int li = 1; li < 4; li++)
+                for (int wi = 0; wi < (int)world_id_t.num; wi++)
+                    for (int li = 1; li < (int)world_level_t.num; li++)
                         if (get_medal(wi, li) != medal_id_t.gold)
                             return false;
                 return true;
             }
             else if (trophy_idx == 10)
             {
-                for (int wi = 0; wi < 6; wi++)
+                for (int wi = 0; wi < (int)world_id_t.num; wi++)
                     if (get_medal(wi, 0) != medal_id_t.gold)
                         return false;
                 return true;
             }
             else if (trophy_idx == 11)
             {
-                for (int ti = 0; ti < 12; ti++)
+                for (int ti = 0; ti < ms_trophy_room_t.trophy_num; ti++)
                     if (ti != trophy_idx && !get_trophy_unlocked(ti))
                         return false;
                 return true;
@@ -287,13 +287,13 @@ namespace princess_xna
         {
             if (game_t.gi.unlock_all_scraps)
                 return true;
-            if (scrap_idx < 6)
+            if (scrap_idx < (int)world_id_t.num)
                 return get_medal(scrap_idx, 0) == medal_id_t.gold;
             else if (scrap_idx == 6)
-                return scores[4, 0] > 0;
+                return scores[(int)world_id_t.temple, 0] > 0;
             else if (scrap_idx == 7)
             {
-                for (int wi = 0; wi < 6; wi++)
+                for (int wi = 0; wi < (int)world_id_t.num; wi++)
                     if (get_medal(wi, 0) != medal_id_t.gold)
                         return false;
                 return true;
@@ -304,8 +304,8 @@ namespace princess_xna
         public byte[] get_data_bytes()
         {
             ArrayList a = new ArrayList();
-            for (int wi = 0; wi < 6; wi++) for (int li = 0; li < 4; li++) a.AddRange(System.BitConverter.GetBytes(scores[wi, li]));
-            for (int ki = 0; ki < 3; ki++) a.AddRange(System.BitConverter.GetBytes(ko_cnt[ki]));
+            for (int wi = 0; wi < (int)world_id_t.num; wi++) for (int li = 0; li < (int)world_level_t.num; li++) a.AddRange(System.BitConverter.GetBytes(scores[wi, li]));
+            for (int ki = 0; ki < (int)ko_type_t.num; ki++) a.AddRange(System.BitConverter.GetBytes(ko_cnt[ki]));
             a.AddRange(System.BitConverter.GetBytes(middle_combo_cnt));
             a.AddRange(System.BitConverter.GetBytes(highest_combo_cnt));
             a.AddRange(System.BitConverter.GetBytes(new_story));
@@ -328,8 +328,8 @@ namespace princess_xna
         public void set_data_bytes(byte[] bytes)
         {
             int offs = 0;
-            for (int wi = 0; wi < 6; wi++) for (int li = 0; li < 4; li++) { scores[wi, li] = System.BitConverter.ToInt32(bytes, offs); offs += 4; }
-            for (int ki = 0; ki < 3; ki++) { ko_cnt[ki] = System.BitConverter.ToInt32(bytes, offs); offs += 4; }
+            for (int wi = 0; wi < (int)world_id_t.num; wi++) for (int li = 0; li < (int)world_level_t.num; li++) { scores[wi, li] = System.BitConverter.ToInt32(bytes, offs); offs += 4; }
+            for (int ki = 0; ki < (int)ko_type_t.num; ki++) { ko_cnt[ki] = System.BitConverter.ToInt32(bytes, offs); offs += 4; }
             middle_combo_cnt = System.BitConverter.ToInt32(bytes, offs); offs += 4;
             highest_combo_cnt = System.BitConverter.ToInt32(bytes, offs); offs += 4;
             new_story = System.BitConverter.ToBoolean(bytes, offs); offs++;

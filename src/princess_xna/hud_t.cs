@@ -32,7 +32,7 @@ public class hud_t {
     private sprite_t progress_bar;
     private sprite_t duke_icon, monster_icon;
     private sprite_number_t score_spr;
-    private sprite_t[] monster_lives = new sprite_t[3];
+    private sprite_t[] monster_lives = new sprite_t[monster_t.lives_max];
 
     private bool tut_displayed;
 
@@ -76,7 +76,7 @@ public class hud_t {
         score_spr = new sprite_number_t(sprite_number_t.size_t.small, 7, sprite_number_t.disp_t.normal, renderer_t.layer_t.hud_top);
         score_spr.set_pos(1052, 86);
 
-        for (int m = 0; m < 3; m++) {
+        for (int m = 0; m < monster_t.lives_max; m++) {
             monster_lives[m] = new sprite_t("hud/monster_icon.spr", renderer_t.layer_t.hud_middle, iy_check: false);
             monster_lives[m].set_seq_by_idx((int)world_desc.monster_id);
             monster_lives[m].set_pos(bar_x + m * 51, 108);
@@ -120,7 +120,7 @@ public class hud_t {
     // --------
 
     public void set_monster_lives(int lives) {
-        for (int i = lives; i < 3; i++)
+        for (int i = lives; i < monster_t.lives_max; i++)
             monster_lives[i].set_seq_by_idx(6); // gray
     }
 

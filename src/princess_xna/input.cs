@@ -146,7 +146,7 @@ namespace princess_xna
 					}
 					else
 					{
-						state.auto_repeat_time -= 0.016666668f;
+						state.auto_repeat_time -= game_t.frame_dt;
 						if (state.auto_repeat_time <= 0.0f)
 						{
 							state.prev_val = 0.0f;

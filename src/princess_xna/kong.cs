@@ -92,7 +92,7 @@ namespace princess_xna
 
             if (speech_delay > 0.0f)
             {
-                speech_delay -= sprite_t.realtime_frame_delay;
+                speech_delay -= game_t.frame_dt;
                 if (speech_delay <= 0.0f)
                 {
                     int speech_seq_idx;
@@ -122,21 +122,21 @@ namespace princess_xna
                 float dest_y_vel = 0.0f;
                 if (normal_move_timer > 0.0f)
                 {
-                    normal_move_timer -= sprite_t.realtime_frame_delay;
+                    normal_move_timer -= game_t.frame_dt;
                     dest_y_vel = kong_normal_y_vel[game_t.gi.get_level_idx()] * calc_y_vel_mul();
                     if (normal_move_timer <= 0.0f)
                         semifast_move_timer = kong_semifast_move_time;                   
                 }
                 else if (semifast_move_timer > 0.0f)
                 {
-                    semifast_move_timer -= sprite_t.realtime_frame_delay;
+                    semifast_move_timer -= game_t.frame_dt;
                     dest_y_vel = kong_semifast_y_vel[game_t.gi.get_level_idx()] * calc_y_vel_mul();
                     if (semifast_move_timer <= 0.0f)
                         normal_move_timer = kong_normal_move_time;
                 }
                 else if (fast_move_timer > 0.0f)
                 {
-                    fast_move_timer -= sprite_t.realtime_frame_delay;
+                    fast_move_timer -= game_t.frame_dt;
                     dest_y_vel = kong_fast_y_vel;
                     if (fast_move_timer <= 0.0f)
                         normal_move_timer = kong_normal_move_time;

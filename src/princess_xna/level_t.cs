@@ -345,7 +345,7 @@ public class level_t {
             -get_height()*2f, -720f,
             cam_y,
             -get_height()*2f, -data.deep_bg_height);
-        spr.set_pos(160f, new_spr_y);
+        spr.set_pos(game_t.brd_width, new_spr_y);
 
         update_wf_anims();
     }
@@ -550,7 +550,7 @@ iter_end: ;   // label should be followed by an statement (`;`)
         for (int plat_idx = 0; plat_idx < plats.Length; plat_idx++) {
             plat_t plat = plats[plat_idx];
 
-            if ((plat.flags & 1) != 0) // skip platforms that shouldn't be touched
+            if ((plat.flags & (ushort)plat_flag_t.bottom) != 0) // skip platforms that shouldn't be touched
                 continue;
 
             if (!plat.touched)
@@ -566,7 +566,7 @@ iter_end: ;   // label should be followed by an statement (`;`)
         for (int plat_idx = 0; plat_idx < plats.Length; plat_idx++) {
             plat_t plat = plats[plat_idx];
 
-            if ((plat.flags& 1) == 0) // no bit - platform can be touched
+            if ((plat.flags & (ushort)plat_flag_t.bottom) == 0) // no bit - platform can be touched
                 num++;
         }
         return num;

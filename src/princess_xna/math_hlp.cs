@@ -112,7 +112,7 @@ namespace princess_xna
 
         public static Vector2 to_sm_pos(float x, float y)
         {
-            return new Vector2(x * 2.0f + 160.0f, y * 2.0f + 88.0f);
+            return new Vector2(x * 2.0f + game_t.brd_width, y * 2.0f + game_t.brd_height);
         }
     }
 }

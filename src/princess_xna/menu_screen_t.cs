@@ -14,7 +14,7 @@ public class menu_screen_t {
     public const float ms_wait_time = 2.0f;
 
     public const float ms_sel_fade_time = 0.1f;
-    public const float ms_sel_fade_step = 1.0f / (ms_sel_fade_time / 0.016666668f);
+    public const float ms_sel_fade_step = 1.0f / (ms_sel_fade_time / game_t.frame_dt);
 
     // --------
 
@@ -63,7 +63,7 @@ public class menu_screen_t {
 
     public virtual void update() {
         if (wait_timer > 0.0f)
-            wait_timer -= 0.016666668f;
+            wait_timer -= game_t.frame_dt;
     }
 }
 

@@ -54,9 +54,7 @@ namespace princess_xna
 			{
 				if (timed_finish)
 				{
-					float ts = 1f / (float)game_t.constant.fps;
-
-					finish_timer -= ts;
+					finish_timer -= game_t.frame_dt;
 					exit |= finish_timer <= 0f;
 				}
 

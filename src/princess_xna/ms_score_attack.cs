@@ -107,7 +107,7 @@ public ms_score_attack_t()
 
     if ( game_t.gi.unlock_all_levels )
     {
-        selectable_world_idx = 5;
+        selectable_world_idx = (int)world_id_t.num - 1;
     }
     else
     {
@@ -203,7 +203,7 @@ void set_levels()
                 medals[i], out next_medal, out target_score );
 
             target_score_spr.set_number( target_score );
-            target_medal_spr.set_seq_by_idx( (int)next_medal - 2 );
+            target_medal_spr.set_seq_by_idx( next_medal - medal_id_t.black );
 
             int base_x = 80 + i * 160;
             score_bg_spr.set_sm_pos( (float)base_x, 212.0f );

@@ -4,7 +4,7 @@ namespace princess_xna
 {
 	public class ms_trophy_room_t : menu_screen_t
 	{
-		const int trophy_num = 12;
+		public const int trophy_num = 12;
 		const int col_num = 4;
 		const int row_num = 3;
 		const int hidden_desc_seq_idx = 12;

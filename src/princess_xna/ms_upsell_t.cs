@@ -50,7 +50,7 @@ namespace princess_xna {
 											Color.Black,
 											Color.Black,
 											0, 0,
-											1280, 720,
+											game_t.scr_width, game_t.scr_height,
 											renderer_t.layer_t.ui_front);
 			dark_rect.set_alpha(0.0f);
 			cant_buy_spr = new sprite_t("upsell/cant_buy.spr",
@@ -70,7 +70,7 @@ namespace princess_xna {
 		}
 
 		private void update_feature_spr() {
-			feature_delay -= 1 / 60.0f;
+			feature_delay -= game_t.frame_dt;
 			if (feature_delay > 0.0f) return;
 
 			feature_delay = 3.0f;

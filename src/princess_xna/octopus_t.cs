@@ -62,7 +62,7 @@ namespace princess_xna {
 			if (is_alive()) {
 				float new_vel_y;
 				if (fast_move_timer > 0.0f) {
-					fast_move_timer -= 1 / 60.0f;
+					fast_move_timer -= game_t.frame_dt;
 					new_vel_y = fast_vel_y;
 				} else {
 					new_vel_y = normal_vel_y[game_t.gi.get_level_idx()] *

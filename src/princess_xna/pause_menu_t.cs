@@ -309,9 +309,9 @@ namespace princess_xna
 
                     if( item.row != -1 )
                         if( item.row == cur_row )
-                            item.sel_time = Math.Min( item.sel_time + 0.166666666f, 1.0f );
+                            item.sel_time = Math.Min( item.sel_time + menu_screen_t.ms_sel_fade_step, 1.0f );
                         else
-                            item.sel_time = Math.Max( item.sel_time - 0.166666666f, 0.0f );
+                            item.sel_time = Math.Max( item.sel_time - menu_screen_t.ms_sel_fade_step, 0.0f );
                     }
                     
                 item.set_alpha( item.sel_time * all_group_fade, ( 1.0f - item.sel_time ) * all_group_fade );
@@ -415,7 +415,7 @@ namespace princess_xna
                 else if( input_t.gi.is_pressed( input_id_t.menu_right ) )
                     num = sound_t.gi.get_sfx_volume_idx() + 1;
 
-                if( num >= 0  &&  num <= 3 )
+                if( num >= 0  &&  num <= sound_t.volume_idx_max )
                     {
                     sound_t.gi.set_sfx_volume_idx( num );
                     set_sfx_vol_active();
@@ -430,7 +430,7 @@ namespace princess_xna
                 else if( input_t.gi.is_pressed( input_id_t.menu_right ) )
                     num = sound_t.gi.get_music_volume_idx() + 1;
 
-                if( num >= 0  &&  num <= 3 )
+                if( num >= 0  &&  num <= sound_t.volume_idx_max )
                     {
                     sound_t.gi.set_music_volume_idx( num );
                     set_music_vol_active();

@@ -86,8 +86,8 @@ namespace princess_xna
 		{
 			gi = this;
 			graphics = new GraphicsDeviceManager (game_t.gi);
-			graphics.PreferredBackBufferWidth = 1280;
-			graphics.PreferredBackBufferHeight = 720;
+			graphics.PreferredBackBufferWidth = game_t.scr_width;
+			graphics.PreferredBackBufferHeight = game_t.scr_height;
 			graphics.PreferMultiSampling = false;
 			graphics.SynchronizeWithVerticalRetrace = true;
 			graphics.PreparingDeviceSettings += new EventHandler<PreparingDeviceSettingsEventArgs>(graphics_Settings_NoDepthBuffer);

@@ -57,7 +57,7 @@ namespace princess_xna
                 if (Math.Abs(x_state_pos - pos.X) < 5.0f)
                 {
                     vel.X = math_hlp_t.converge(vel.X, 0.0f, acc_x);
-                    x_state_time -= 1.0f / 60.0f;
+                    x_state_time -= game_t.frame_dt;
                     if (x_state_time < 0.0f)
                     {
                         x_state += x_dir;
@@ -77,7 +77,7 @@ namespace princess_xna
                 float max_y_vel;
                 if (fast_move_timer > 0.0f)
                 {
-                    fast_move_timer -= 1.0f / 60.0f;
+                    fast_move_timer -= game_t.frame_dt;
                     max_y_vel = fast_y_vel;
                 }
                 else
@@ -128,7 +128,7 @@ namespace princess_xna
             {
                 do_hit();
 
-                fast_move_timer = 2.0f;
+                fast_move_timer = fast_move_time;
                 head_spr.set_seq_by_id((int)robot_head_seq_t.hit);
                 bool h_flip = (ppos.X < pos.X);
                 head_spr.set_flip_h(h_flip);

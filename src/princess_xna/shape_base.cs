@@ -52,15 +52,15 @@ namespace princess_xna
         public void set_pos_y(float y) { pos.Y = y; }
 
         public void set_sl_pos(Vector2 ipos) { set_sl_pos(ipos.X, ipos.Y); }
-        public void set_sl_pos(float x, float y) { pos.X = x * 2.0f + 160.0f; pos.Y = y * 2.0f; }
+        public void set_sl_pos(float x, float y) { pos.X = x * 2.0f + game_t.brd_width; pos.Y = y * 2.0f; }
         public void set_sl_pos_y(float y) { pos.Y = y * 2.0f; }
 
         public void set_sm_pos(Vector2 ipos) { set_sm_pos(ipos.X, ipos.Y); }
-        public void set_sm_pos(float x, float y) { pos.X = x * 2.0f + 160.0f; pos.Y = y * 2.0f + 88.0f; }
-        public void set_sm_pos_y(float y) { pos.Y = y * 2.0f + 88.0f; }
+        public void set_sm_pos(float x, float y) { pos.X = x * 2.0f + game_t.brd_width; pos.Y = y * 2.0f + game_t.brd_height; }
+        public void set_sm_pos_y(float y) { pos.Y = y * 2.0f + game_t.brd_height; }
 
-        public void from_sl_pos(ref Vector2 pos) { pos.X = (pos.X - 160.0f) / 2.0f; pos.Y = pos.Y / 2.0f; }
-        public void from_sm_pos(ref Vector2 pos) { pos.X = (pos.X - 160.0f) / 2.0f; pos.Y = (pos.Y - 88.0f) / 2.0f; }
+        public void from_sl_pos(ref Vector2 pos) { pos.X = (pos.X - game_t.brd_width) / 2.0f; pos.Y = pos.Y / 2.0f; }
+        public void from_sm_pos(ref Vector2 pos) { pos.X = (pos.X - game_t.brd_width) / 2.0f; pos.Y = (pos.Y - game_t.brd_height) / 2.0f; }
 
         public void set_rot(float irot) { if (rot != irot) rot = irot; }
 

@@ -134,7 +134,7 @@ namespace princess_xna
 						float target_vel_y;
 						if (fast_move_timer > 0.0f)
 						{
-							fast_move_timer -= 0.016666668f;
+							fast_move_timer -= game_t.frame_dt;
 							target_vel_y = skull_fast_vel_y;
 						}
 						else
@@ -147,13 +147,13 @@ namespace princess_xna
 								float dx = Math.Abs (duke_t.gi.get_pos().X - pos.X);
 								if (dx < 220.0f)
 								{
-									close_jump_timer -= 0.016666668f;
+									close_jump_timer -= game_t.frame_dt;
 									if (close_jump_timer < 0.0f) jump();
 								}
 							}
 							else
 							{
-								random_jump_timer -= 0.016666668f;
+								random_jump_timer -= game_t.frame_dt;
 								if (random_jump_timer < 0.0f) jump();
 							}
 						}

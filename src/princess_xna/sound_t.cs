@@ -40,8 +40,8 @@ public class sound_t {
 
         paused = false;
 
-        sfx_volume_idx = 3;
-        music_volume_idx = 3;
+        sfx_volume_idx = volume_idx_max;
+        music_volume_idx = volume_idx_max;
     }
 
     public void dispose() {

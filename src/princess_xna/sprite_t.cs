@@ -10,8 +10,6 @@ namespace princess_xna {
 
 		public const bool clear_origin = true;
 
-		public const float realtime_frame_delay = 1 / 60.0f;
-
 		#region sprite_data_t
 		public class frame_data_t {
 			public byte tex_idx;
@@ -363,7 +361,7 @@ namespace princess_xna {
 		
 		public void update() {
 			seq_finished = false;
-			seq_time += seq.frame_rate * (1 / 60.0f);
+			seq_time += seq.frame_rate * game_t.frame_dt;
 			if (seq_time >= seq.frames.Length) {
 				seq_finished = true;
 				if ((seq.flags & (uint)seq_flag_t.looped) != 0) {
@@ -399,9 +397,9 @@ namespace princess_xna {
 			if (y_check) {
 				float y0 = pos.Y - data.origin.Y;
 				float y1 = y0 + data.frame_height;
-                float y0_world = camera_t.gi.get_pos().Y - 720;
+                float y0_world = camera_t.gi.get_pos().Y - game_t.scr_height;
 				if (y1 < y0_world) return;
-				float y1_world = camera_t.gi.get_pos().Y + 720 + 720;
+				float y1_world = camera_t.gi.get_pos().Y + game_t.scr_height + game_t.scr_height;
 				if (y0 > y1_world) return;
 			}
 

@@ -270,7 +270,7 @@ namespace princess_xna
                 }
             }
 
-            visible_wait_time -= 1.0f / 60.0f;
+            visible_wait_time -= game_t.frame_dt;
             if (visible_wait_time <= 0.0f)
             {
                 visible_wait_time = summary_scr_visible_wait_time;

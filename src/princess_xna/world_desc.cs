@@ -106,7 +106,7 @@ namespace princess_xna
         static movie_desc_t md_kong_winged = new movie_desc_t("movie/kongwinged", 5.51f, msd_winged);
         static movie_desc_t md_kong_eclipse = new movie_desc_t("movie/kongeclipse", 4.17f, msd_eclipse);
 
-        public static world_desc_t[] data = new world_desc_t[6]
+        public static world_desc_t[] data = new world_desc_t[(int)world_id_t.num]
 {
         new world_desc_t(
                 "tower",
