@@ -133,10 +133,7 @@ namespace princess_xna
 			soot_active = true;
 			for (int i = 0; i < soot_particle_num; i++)
 			{
-				int tsx = i & 1;
-				int tsy = (int)(i / 2);
-
-				soot_particles[i].start(tsx, tsy, 50, ppos);
+				soot_particles[i].start(i & 1, i / 2, 50, ppos);
 				soot_particles[i].update();
 			}
 

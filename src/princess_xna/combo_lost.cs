@@ -127,8 +127,7 @@ namespace princess_xna
                     bg.set_visible(false);
                     for (int i = 0; i < digit_num; i++)
                     {
-                        sprite_t d = digits[i];
-                        d.set_visible(false);
+                        digits[i].set_visible(false);
                     }
                     return;
                 }

@@ -96,8 +96,7 @@ namespace princess_xna {
 		}
 
 		public Effect load_effect(string file_name) {
-			Effect eff = cur_content.Load<Effect>(file_name);
-			return eff;
+			return cur_content.Load<Effect>(file_name);
 		}
 
 		public void load_snd_eff_group(string file_name) {
@@ -119,8 +118,7 @@ namespace princess_xna {
 			if (texs.TryGetValue(file_name, out ctex)) {
 				if (ctex.tex != null) return ctex.tex;
 			}
-			Texture2D tex = cur_content.Load<Texture2D>(file_name);
-			return tex;
+			return cur_content.Load<Texture2D>(file_name);
 		}
 
 		public SoundEffect load_snd_eff(string file_name) {
@@ -128,18 +126,15 @@ namespace princess_xna {
 		}
 
 		public SoundEffect load_msx(string file_name) {
-			SoundEffect msx = cur_content.Load<SoundEffect>(file_name);
-			return msx;
+			return cur_content.Load<SoundEffect>(file_name);
 		}
 
 		public Video load_video(string file_name) {
-			Video video = cur_content.Load<Video>(file_name);
-			return video;
+			return cur_content.Load<Video>(file_name);
 		}
 
 		public SpriteFont load_font(string file_name) {
-			SpriteFont sf = cur_content.Load<SpriteFont>(file_name);
-			return sf;
+			return cur_content.Load<SpriteFont>(file_name);
 		}
 	}
 }

@@ -106,15 +106,15 @@ namespace princess_xna
         {
             // Singletons
             gi = this;
-            filesys_t fs = new filesys_t();
-            input_t input = new input_t();
-            sound_t js = new sound_t();
-            renderer_t renderer = new renderer_t();
-            movie_t movie = new movie_t();
-            camera_t camera = new camera_t();
+            new filesys_t();
+            new input_t();
+            new sound_t();
+            new renderer_t();
+            new movie_t();
+            new camera_t();
 
-            gprogress_t gp = new gprogress_t();
-            save_load_t save_load = new save_load_t();
+            new gprogress_t();
+            new save_load_t();
 
 
             sprite_t.load_data();

@@ -74,10 +74,9 @@ namespace princess_xna
 		
 		public bool init_player_idx()
 		{
-			for (PlayerIndex p=(PlayerIndex)0; p<=PlayerIndex.Three; ++p)
+			for (PlayerIndex p=PlayerIndex.One; p<=PlayerIndex.Three; ++p)
 			{
-				GamePadState state0 = GamePad.GetState (p);
-				if (state0.IsButtonDown (Buttons.Start) || GamePad.GetState (p).IsButtonDown (Buttons.A)) {
+				if (GamePad.GetState (p).IsButtonDown (Buttons.Start) || GamePad.GetState (p).IsButtonDown (Buttons.A)) {
 					player_idx = p;
 					break;
 				}
@@ -85,7 +84,7 @@ namespace princess_xna
 			
 			if (Keyboard.GetState().IsKeyDown (Keys.Space))
 			{
-				player_idx = (PlayerIndex)0;
+				player_idx = PlayerIndex.One;
 			}
 			
 			return player_idx != (PlayerIndex)(-1);

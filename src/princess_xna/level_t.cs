@@ -214,7 +214,7 @@ public class level_t {
 
     private void restart() {
         dispose();
-        level_t level = new level_t();
+        new level_t();
     }
 
     // --------
@@ -304,7 +304,7 @@ public class level_t {
         for (int spr_idx = 0; spr_idx < data.sprs.Length; spr_idx++) {
             data_spr_t data_spr = data.sprs[spr_idx];
 
-            renderer_t.layer_t layer = (renderer_t.layer_t)renderer_t.layer_level_bg[data_spr.layer];
+            renderer_t.layer_t layer = renderer_t.layer_level_bg[data_spr.layer];
 
             bg_sprs[spr_idx] = new sprite_t(data_spr.name, layer,
                 iy_check: true);

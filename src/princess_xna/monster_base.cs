@@ -69,8 +69,7 @@ namespace princess_xna
         protected float calc_y_vel_mul()
         {
             float dist = pos.Y - duke_t.gi.get_pos().Y;
-            float mul = math_hlp_t.linear_limit(catch_up_dist_min, catch_up_dist_max, dist, 1.0f, catch_up_mul_max);
-            return mul;
+            return math_hlp_t.linear_limit(catch_up_dist_min, catch_up_dist_max, dist, 1.0f, catch_up_mul_max);
         }
 
         public bool almost_escaped()

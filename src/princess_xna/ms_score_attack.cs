@@ -206,10 +206,10 @@ void set_levels()
             target_medal_spr.set_seq_by_idx( next_medal - medal_id_t.black );
 
             int base_x = 80 + i * 160;
-            score_bg_spr.set_sm_pos( (float)base_x, 212.0f );
+            score_bg_spr.set_sm_pos( base_x, 212.0f );
             best_score_spr.set_pos( math_hlp_t.to_sm_pos( base_x - 84 + 76, 230.0f ) );
             target_score_spr.set_pos( math_hlp_t.to_sm_pos( base_x - 84 + 76, 250.0f ) );
-            target_medal_spr.set_sm_pos( (float)(base_x - 84 + 145), 250.0f );
+            target_medal_spr.set_sm_pos( base_x - 84 + 145, 250.0f );
 
             medal_idx++;
             medal_pos_y = medal_pos_y_sel;
@@ -225,7 +225,7 @@ void set_levels()
             medal_pos_y = medal_pos_y_unsel;
         }
         medal_sprs[i].set_seq_by_idx( medal_idx );
-        medal_sprs[i].set_sm_pos( (float)(80 + i * 160), medal_pos_y );
+        medal_sprs[i].set_sm_pos( 80 + i * 160, medal_pos_y );
     } // for all medals
 } // set_levels
 

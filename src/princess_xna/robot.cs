@@ -130,8 +130,7 @@ namespace princess_xna
 
                 fast_move_timer = fast_move_time;
                 head_spr.set_seq_by_id((int)robot_head_seq_t.hit);
-                bool h_flip = (ppos.X < pos.X);
-                head_spr.set_flip_h(h_flip);
+                head_spr.set_flip_h(ppos.X < pos.X);
             }
             return hit;
         }

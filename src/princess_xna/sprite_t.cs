@@ -407,7 +407,7 @@ namespace princess_xna {
 			Vector2 loc = data.origin;
 			if (flip_h) {
 				eff = SpriteEffects.FlipHorizontally;
-				loc.X = (float)data.frame_width - (float)data.origin.X;
+				loc.X = data.frame_width - data.origin.X;
 			} else {
 				eff = SpriteEffects.None;
 			}
@@ -429,7 +429,7 @@ namespace princess_xna {
 				col = color;
 			} else {
 				col = effect_color;
-				col.A = (byte)0;
+				col.A = 0;
 			}
 
 			renderer_t.gi.sprite_batch.Draw(
